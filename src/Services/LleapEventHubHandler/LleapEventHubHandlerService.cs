@@ -9,6 +9,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using Lleap.EventHub.Handler.Constants;
 using Lleap.EventHub.Handler.Exceptions;
 using Lleap.EventHub.Handler.FromUpdateService.Wlan;
 using Lleap.EventHub.Handler.Model;

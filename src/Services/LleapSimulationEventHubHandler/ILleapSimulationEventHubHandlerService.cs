@@ -1,7 +1,7 @@
 using System.Threading.Tasks;
 using Lleap.EventHub.Handler.Services.LleapEventHubHandler;
-using Laerdal.Events.Models;
-using Laerdal.Events.Models.Common;
+using Zalrevel.Events.Models;
+using Zalrevel.Events.Models.Common;
 
 namespace Lleap.EventHub.Handler.Services.LleapSimulationEventHubHandler
 {
