@@ -28,12 +28,6 @@ namespace Lleap.EventHub.Handler.Tests
         public RecordingClient Client { get; } = new RecordingClient();
     }
 
-    [CollectionDefinition(Name)]
-    public class HandlerCollection : ICollectionFixture<HandlerFixture>
-    {
-        public const string Name = "handler";
-    }
-
     public class RecordingClient : IZalrevelEventHubClient
     {
         public List<object> Events { get; } = new List<object>();

@@ -8,14 +8,14 @@ using Lleap.EventHub.Handler.Model;
 using Lleap.EventHub.Handler.Services.LleapEventHubHandler;
 using Lleap.EventHub.Handler.Services.LleapSimulationEventHubHandler;
 using Xunit;
+using Zalrevel.Events.Models;
 using Zalrevel.Events.Models.Base;
 using Zalrevel.Events.Models.Common;
 using Zalrevel.Events.Models.Enums;
 
 namespace Lleap.EventHub.Handler.Tests
 {
-    [Collection(HandlerCollection.Name)]
-    public class HandlerTests
+    public class HandlerTests : IClassFixture<HandlerFixture>
     {
         private readonly HandlerFixture _fixture;
 
@@ -105,6 +105,26 @@ namespace Lleap.EventHub.Handler.Tests
             }
 
             Assert.Contains("No application session has been started.", log.ToString());
+            Assert.Equal(before, _fixture.Client.Events.Count);
+        }
+
+        [Fact]
+        public async Task WithoutAStartedSessionSimulationSendsAreRefused()
+        {
+            var handler = _fixture.Handler;
+            var before = _fixture.Client.Events.Count;
+            var sends = new Func<Task>[]
+            {
+                () => handler.SendManikinConnectedEventAsync(new ManikinConnected()),
+                () => handler.SendManikinDisconnectEventAsync(),
+                () => handler.SendTrainingSessionStartEventAsync(new TrainingSession()),
+                () => handler.SendTrainingSessionEndEventAsync(new CprScoringGuidelines(), new CprSettings(), new CprScore(), new CprTrainingStatistics()),
+                () => handler.SendManikinLifetimeEventAsync(new ManikinLifetimeMetrics())
+            };
+
+            foreach (var send in sends)
+                await Assert.ThrowsAsync<ObjectNotProvidedException>(send);
+
             Assert.Equal(before, _fixture.Client.Events.Count);
         }
     }
