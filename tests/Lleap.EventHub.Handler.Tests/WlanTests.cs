@@ -28,5 +28,14 @@ namespace Lleap.EventHub.Handler.Tests
                     wlanInterface.DeleteProfile(name);
             }
         }
+
+        [Fact]
+        public void WpaPersonalProfileUsesTheSchemaAuthenticationValue()
+        {
+            WlanTools.CreateProfile(WlanTools.FromName("Lab"), null, Dot11BssType.Infrastructure, Dot11AuthAlgorithm.WPA_PSK, Dot11CipherAlgorithm.TKIP,
+                null, "secret", out var profileXml, out _, out _);
+
+            Assert.Contains("<authentication>WPAPSK</authentication>", profileXml);
+        }
     }
 }

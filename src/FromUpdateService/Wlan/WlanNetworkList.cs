@@ -18,8 +18,8 @@ namespace Lleap.EventHub.Handler.FromUpdateService.Wlan
 
         internal WlanNetworkList()
         {
-            // The client stays null if creation fails, and later calls on client.Interfaces then
-            // end up in their catch blocks.
+            // The client stays null if creation fails; availability then holds the cause, and later
+            // calls find no interfaces.
             client = WlanTools.CreateWlanClient(out availability);
 
         }
@@ -27,6 +27,8 @@ namespace Lleap.EventHub.Handler.FromUpdateService.Wlan
         private WlanClient client;
         public void EnableNotification(bool enable)
         {
+            if (client == null)
+                return;
             try
             {
                 if (enable)
@@ -112,6 +114,8 @@ namespace Lleap.EventHub.Handler.FromUpdateService.Wlan
 
         public void Scan()
         {
+            if (client == null)
+                return;
             try
             {
                 foreach (var iface in client.Interfaces)
@@ -216,16 +220,22 @@ namespace Lleap.EventHub.Handler.FromUpdateService.Wlan
             var rv = new List<string>();
             if (client != null)
             {
-                foreach (var iface in client.Interfaces)
+                try
                 {
-                    foreach (var profile in iface.GetProfiles())
+                    foreach (var iface in client.Interfaces)
                     {
-                        var str = iface.GetProfileXml(profile.profileName);
-                        if (str.Contains("<connectionMode>auto</connectionMode>"))
-                            rv.Add(profile.profileName);
+                        foreach (var profile in iface.GetProfiles())
+                        {
+                            var str = iface.GetProfileXml(profile.profileName);
+                            if (str.Contains("<connectionMode>auto</connectionMode>"))
+                                rv.Add(profile.profileName);
+                        }
                     }
                 }
-
+                catch (Win32Exception ex)
+                {
+                    availability = WlanTools.AnalyseException(ex);
+                }
             }
             return rv;
         }

@@ -12,7 +12,7 @@ namespace Lleap.EventHub.Handler.FromUpdateService.Wlan
 
         /// <summary>
         /// Returns null when no adapter matches the interface id or on any error. SSID bytes are
-        /// decoded as ASCII here, but as UTF-8 elsewhere.
+        /// decoded as UTF-8, as elsewhere.
         /// </summary>
         internal static string GetCurrentlyConnectedSSID(NetworkInterface nif)
         {
@@ -25,7 +25,7 @@ namespace Lleap.EventHub.Handler.FromUpdateService.Wlan
                     if (wlanIface.InterfaceGuid.Equals(guid))
                     {
                         var ssid = wlanIface.CurrentConnection.wlanAssociationAttributes.dot11Ssid;
-                        var name = new string(ASCIIEncoding.ASCII.GetChars(ssid.SSID, 0, (int)ssid.SSIDLength));
+                        var name = new string(Encoding.UTF8.GetChars(ssid.SSID, 0, (int)ssid.SSIDLength));
                         return name;
                     }
                 }
@@ -159,7 +159,7 @@ namespace Lleap.EventHub.Handler.FromUpdateService.Wlan
                 case Wlan.Dot11AuthAlgorithm.WPA:
                     return "WPA";
                 case Wlan.Dot11AuthAlgorithm.WPA_PSK:
-                    return "WPA_PSK";
+                    return "WPAPSK";
             }
             throw new ApplicationException(string.Format("Unable to write authentication algorithm to profile: '{0}'", auth.ToString()));
         }
