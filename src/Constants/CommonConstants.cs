@@ -14,7 +14,7 @@ namespace Lleap.EventHub.Handler.Constants
         /// <summary>
         /// The production constant points at an entity whose name contains "dev".
         /// </summary>
-        internal const string PROD_EVENTHUB_CONNECTION_STRING = "Endpoint=sb://analytics-events.example/;SharedAccessKeyName=RootManageSharedAccessKey;SharedAccessKey=<shared-access-key>;EntityPath=analytics-dev-lleap-events";
+        internal const string PROD_EVENTHUB_CONNECTION_STRING = "Endpoint=sb://analytics-events.example/;SharedAccessKeyName=send;SharedAccessKey=<shared-access-key>;EntityPath=analytics-dev-lleap-events";
 
         internal const string DEV_EVENTHUB_CONNECTION_STRING = "Endpoint=sb://analytics-dev-events.example/;SharedAccessKeyName=send;SharedAccessKey=<shared-access-key>;EntityPath=analyticsiot-dev-lleap-allevents";
     }

@@ -10,7 +10,7 @@ using System.Text.RegularExpressions;
 
 namespace System.Management
 {
-    public class ManagementObjectSearcher
+    public class ManagementObjectSearcher : IDisposable
     {
         private readonly string _query;
 
@@ -45,9 +45,14 @@ namespace System.Management
 
             return new ManagementObjectCollection(instances);
         }
+
+        /// <summary>Nothing is held between queries.</summary>
+        public void Dispose()
+        {
+        }
     }
 
-    public class ManagementObjectCollection : IEnumerable<ManagementBaseObject>
+    public class ManagementObjectCollection : IEnumerable<ManagementBaseObject>, IDisposable
     {
         private readonly List<ManagementBaseObject> _instances;
 
@@ -59,6 +64,10 @@ namespace System.Management
         public IEnumerator<ManagementBaseObject> GetEnumerator() => _instances.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+
+        public void Dispose()
+        {
+        }
     }
 
     public class ManagementBaseObject

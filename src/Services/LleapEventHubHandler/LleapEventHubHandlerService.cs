@@ -57,7 +57,7 @@ namespace Lleap.EventHub.Handler.Services.LleapEventHubHandler
                 if (_applicationMetadata.IsDebug || _applicationMetadata.Version.Build == 999) //debug build or fake version
                     return "Endpoint=sb://events-debug.example/;SharedAccessKeyName=send;SharedAccessKey=<SHARED_ACCESS_KEY>;EntityPath=analyticsiot-dev-lleap-allevents";
                 else
-                    return "Endpoint=sb://events-release.example/;SharedAccessKeyName=RootManageSharedAccessKey;SharedAccessKey=<SHARED_ACCESS_KEY>;EntityPath=analytics-dev-lleap-events";  //PROD SB
+                    return "Endpoint=sb://events-release.example/;SharedAccessKeyName=send;SharedAccessKey=<SHARED_ACCESS_KEY>;EntityPath=analytics-dev-lleap-events";  //PROD SB
             }
         }
 
@@ -332,7 +332,7 @@ namespace Lleap.EventHub.Handler.Services.LleapEventHubHandler
         {
             Locale = Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName,
             ApplicationStartTimestamp =
-                ((DateTimeOffset)Process.GetCurrentProcess().StartTime.Date
+                ((DateTimeOffset)Process.GetCurrentProcess().StartTime
                     .ToUniversalTime()).ToUnixTimeMilliseconds()
         };
 
@@ -365,12 +365,13 @@ namespace Lleap.EventHub.Handler.Services.LleapEventHubHandler
 
         private string GetBiosUuid()
         {
-            ManagementObjectSearcher searcher =
+            using (ManagementObjectSearcher searcher =
                             new ManagementObjectSearcher(
-                                           "Select UUID From Win32_ComputerSystemProduct");
+                                           "Select UUID From Win32_ComputerSystemProduct"))
             try
             {
-                foreach (var o in searcher.Get().Cast<ManagementObject>())
+                using (var collection = searcher.Get())
+                foreach (var o in collection.Cast<ManagementObject>())
                 {
                     // The UUID is lowercased so the same machine always yields the same string,
                     // whatever case WMI returns it in.
@@ -389,13 +390,10 @@ namespace Lleap.EventHub.Handler.Services.LleapEventHubHandler
 
         private string GetBiosSerialNumber()
         {
-            // The query is created and run outside the try block, so only errors during
-            // enumeration are caught and turned into "N/A".
-            var searcher = new ManagementObjectSearcher("Select * FROM Win32_BIOS");
-            var collection = searcher.Get();
-
+            using (var searcher = new ManagementObjectSearcher("Select * FROM Win32_BIOS"))
             try
             {
+                using (var collection = searcher.Get())
                 foreach (var o in collection)
                 {
                     var serialNumber = (string) o["SerialNumber"].ToString();

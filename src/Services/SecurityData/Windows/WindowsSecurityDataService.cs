@@ -60,11 +60,11 @@ namespace Lleap.EventHub.Handler.Services.SecurityData.Windows
         public IEnumerable<string> GetFirewallAntiviruses()
         {
             return Read(nameof(GetFirewallAntiviruses), Enumerable.Empty<string>(), () =>
-                new ManagementObjectSearcher(@"root\SecurityCenter2", "SELECT displayName FROM FirewallProduct")
-                    .Get()
-                    .Cast<ManagementObject>()
-                    .Select(product => product["displayName"]?.ToString())
-                    .ToList());
+            {
+                using (var searcher = new ManagementObjectSearcher(@"root\SecurityCenter2", "SELECT displayName FROM FirewallProduct"))
+                using (var products = searcher.Get())
+                    return products.Cast<ManagementObject>().Select(product => product["displayName"]?.ToString()).ToList();
+            });
         }
 
         /// <summary>
