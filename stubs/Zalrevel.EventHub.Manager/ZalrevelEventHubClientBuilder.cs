@@ -1,6 +1,6 @@
-// Stand-in for the maker's event-hub client builder (the cloud event hub can't be had here). It
-// keeps its settings; the client it builds writes to a local file, so there is no connection to
-// test and nothing to cache.
+// Stand-in for the maker's event-hub client builder (the cloud event hub can't be had here). The
+// client it builds writes to a local file, so there is no connection to test and nothing to cache:
+// those settings are accepted and ignored.
 using System.Linq;
 using Zalrevel.EventHub.Manager.Services.ZalrevelEventHubClientService;
 
@@ -8,13 +8,10 @@ namespace Zalrevel.EventHub.Manager
 {
     public class ZalrevelEventHubClientBuilder
     {
-        private bool _useCaching;
-        private bool _testConnection = true;
         private string _connectionString;
 
         public ZalrevelEventHubClientBuilder UseCaching(bool useCaching)
         {
-            _useCaching = useCaching;
             return this;
         }
 
@@ -26,7 +23,6 @@ namespace Zalrevel.EventHub.Manager
 
         public ZalrevelEventHubClientBuilder DisableEventHubClienConnectionTest()
         {
-            _testConnection = false;
             return this;
         }
 
