@@ -30,7 +30,8 @@ namespace Lleap.EventHub.Handler.Services.LleapEventHubHandler
         Task SendClickUserInteractionEventAsync(object uiElement, Type callerType);
 
         /// <summary>
-        /// The caller fields are optional; a null or 0 leaves them unset.
+        /// Through this interface the compiler fills in no caller fields, so they must be passed;
+        /// a null or 0 is refused.
         /// </summary>
         Task SendGenericLogEventAsync(LogLevel logLevel, string message, Exception exception = null, object additionalObject = null, string callerMemberName = null, string callerFilePath = null, int callerLineNumber = 0);
 

@@ -54,7 +54,7 @@ namespace Lleap.EventHub.Handler.Services.LleapEventHubHandler
                 // The debug stream is chosen for a debug build or when the build number is 999.
                 // Every other version sends to the second endpoint. This is read once in the
                 // constructor, after the metadata is set.
-                if (_applicationMetadata.IsDebug || _applicationMetadata.Version.Build == 999) //debug build or fake version
+                if (_applicationMetadata.IsDebug || _applicationMetadata.Version.Build == CommonConstants.BUILD_NUM_FOR_NON_RELEASE_BUILD) //debug build or fake version
                     return "Endpoint=sb://events-debug.example/;SharedAccessKeyName=send;SharedAccessKey=<SHARED_ACCESS_KEY>;EntityPath=analyticsiot-dev-lleap-allevents";
                 else
                     return "Endpoint=sb://events-release.example/;SharedAccessKeyName=send;SharedAccessKey=<SHARED_ACCESS_KEY>;EntityPath=analytics-dev-lleap-events";  //PROD SB
@@ -83,7 +83,7 @@ namespace Lleap.EventHub.Handler.Services.LleapEventHubHandler
 
             _logger = new LoggerConfiguration()
             .WriteTo.Console().CreateLogger();
-            securityDataService = new WindowsSecurityDataService((Serilog.ILogger) _logger);
+            securityDataService = new WindowsSecurityDataService(_logger);
             // Caching is enabled and the connection test is turned off, so building the client
             // does not depend on the hub being reachable at construction time.
             _zalrevelEventHubClient = new ZalrevelEventHubClientBuilder().UseCaching(true).SetConnectionString(ConnectionString).DisableEventHubClienConnectionTest().Build();
@@ -248,7 +248,7 @@ namespace Lleap.EventHub.Handler.Services.LleapEventHubHandler
             {
                 var exceptionContext = new ExceptionContext(callerMemberName, callerFilePath, callerLineNumber, additionalObject);
 
-                exceptionData = exception != null ? new ExceptionData(exception, exceptionContext) : null;
+                exceptionData = new ExceptionData(exception, exceptionContext);
             }
 
             var generalLogEvent = new GeneralLog(logLevel, message, exceptionData);
@@ -281,7 +281,7 @@ namespace Lleap.EventHub.Handler.Services.LleapEventHubHandler
                 DeviceSerialNumber = GetBiosSerialNumber(),
 
                 ApplicationName = appName,
-                ApplicationNamespace = "LLEAP",
+                ApplicationNamespace = CommonConstants.MAIN_APPLICATION_NAMESPACE,
                 ApplicationSessionId = ApplicationSessionId,
                 ApplicationVersion = appVersion,
                 ApplicationOnline = true,
@@ -302,7 +302,7 @@ namespace Lleap.EventHub.Handler.Services.LleapEventHubHandler
 
                 ApplicationUid = ApplicationUid,
                 ApplicationName = _applicationMetadata.Name,
-                ApplicationNamespace = "LLEAP",
+                ApplicationNamespace = CommonConstants.MAIN_APPLICATION_NAMESPACE,
                 ApplicationSessionId = ApplicationSessionId,
                 ApplicationVersion = _applicationMetadata.Version.ToString(),
                 ApplicationOnline = true,
@@ -341,8 +341,8 @@ namespace Lleap.EventHub.Handler.Services.LleapEventHubHandler
             Architecture = Environment.Is64BitOperatingSystem
                 ? Architecture.X64.ToString()
                 : Architecture.X86.ToString(),
-            Manufacturer = "N/A",
-            Model = "N/A",
+            Manufacturer = CommonConstants.NOT_APPLICABLE_TEXT,
+            Model = CommonConstants.NOT_APPLICABLE_TEXT,
             Os = Environment.OSVersion.VersionString,
 
             ScreenSize = new ScreenSize
@@ -375,7 +375,7 @@ namespace Lleap.EventHub.Handler.Services.LleapEventHubHandler
                 {
                     // The UUID is lowercased so the same machine always yields the same string,
                     // whatever case WMI returns it in.
-                    string uuid = (string)o["UUID"].ToString().ToLower();
+                    string uuid = o["UUID"].ToString().ToLower();
                     if(!string.IsNullOrEmpty(uuid))
                         return uuid;
                 }
@@ -385,7 +385,7 @@ namespace Lleap.EventHub.Handler.Services.LleapEventHubHandler
                 _logger.Error(ex, TextConstants.BiosNotFoundText);
             }
 
-            return "N/A";
+            return CommonConstants.NOT_APPLICABLE_TEXT;
         }
 
         private string GetBiosSerialNumber()
@@ -396,7 +396,7 @@ namespace Lleap.EventHub.Handler.Services.LleapEventHubHandler
                 using (var collection = searcher.Get())
                 foreach (var o in collection)
                 {
-                    var serialNumber = (string) o["SerialNumber"].ToString();
+                    var serialNumber = o["SerialNumber"].ToString();
 
                     if (!string.IsNullOrEmpty(serialNumber)) 
                         return serialNumber;
@@ -407,20 +407,18 @@ namespace Lleap.EventHub.Handler.Services.LleapEventHubHandler
                 _logger.Error(ex, TextConstants.BiosSerialNumberNotFound);
             }
 
-            return "N/A";
+            return CommonConstants.NOT_APPLICABLE_TEXT;
         }
         #endregion
 
         private ApplicationSessionStart GenerateApplicationSessionStart()
         {
-            var appSessionStart = new ApplicationSessionStart
+            return new ApplicationSessionStart
             {
                 Application = Application,
                 Device = Device,
                 SecuritySettings = SecuritySettings
             };
-
-            return appSessionStart;
         }
 
         private static List<string> GetWifiAutoConnectNames()
