@@ -61,12 +61,12 @@ namespace Lleap.EventHub.Handler.FromUpdateService.Wlan
         /// </summary>
         private static WlanNetworkType GetNetworkType(byte[] dot11Bssid, bool adhoc, string name)
         {
-            var tmp = name.ToLower();
+            var lowerName = name.ToLower();
             if (!adhoc)
             {
                 foreach (var n in WRN500NetworkNames)
                 {
-                    if (tmp.Contains(n))
+                    if (lowerName.Contains(n))
                         return WlanNetworkType.WRN500;
                 }
 
@@ -75,8 +75,8 @@ namespace Lleap.EventHub.Handler.FromUpdateService.Wlan
             if (dot11Bssid == null || dot11Bssid.Length == 0) return WlanNetworkType.Other;
             // Formats the first six bytes as "AA-BB-..." so the prefix tests below can match; a
             // BSSID shorter than six bytes would throw here.
-            var str = BitConverter.ToString(dot11Bssid, 0, 6);
-            if (!adhoc && (str.StartsWith("40-4A-03-C") || str.StartsWith("00-12-0E-F") || str.StartsWith("EC-F0-0E")))
+            var bssidText = BitConverter.ToString(dot11Bssid, 0, 6);
+            if (!adhoc && (bssidText.StartsWith("40-4A-03-C") || bssidText.StartsWith("00-12-0E-F") || bssidText.StartsWith("EC-F0-0E")))
                 return WlanNetworkType.WRN500;
             return WlanNetworkType.Other;
         }
@@ -116,8 +116,8 @@ namespace Lleap.EventHub.Handler.FromUpdateService.Wlan
             uint max = 0;
             foreach (Wlan.WlanBssEntry bss in bssList)
             {
-                var num = bss.chCenterFrequency / 1000;
-                if (num > max) max = num;
+                var frequencyMHz = bss.chCenterFrequency / 1000;
+                if (frequencyMHz > max) max = frequencyMHz;
             }
             return max;
         }

@@ -103,13 +103,13 @@ namespace Lleap.EventHub.Handler.FromUpdateService.Wlan
 
         private static List<Wlan.WlanBssEntry> GetBssList(Wlan.WlanBssEntry[] list, Wlan.WlanAvailableNetwork network)
         {
-            var q = new List<Wlan.WlanBssEntry>();
+            var matchingEntries = new List<Wlan.WlanBssEntry>();
             foreach (Wlan.WlanBssEntry bss in list)
             {
                 if (Equals(network.dot11Ssid, bss.dot11Ssid))
-                    q.Add(bss);
+                    matchingEntries.Add(bss);
             }
-            return q;
+            return matchingEntries;
         }
 
         public void Scan()
@@ -134,10 +134,10 @@ namespace Lleap.EventHub.Handler.FromUpdateService.Wlan
         /// entries or adapters, an entry that has a profile is kept; otherwise the later entry
         /// replaces the earlier one.
         /// </summary>
-        public System.Collections.Generic.ICollection<IWlanNetwork> GetAvailableNetworks(out WlanNetworkStatusFlags flags)
+        public ICollection<IWlanNetwork> GetAvailableNetworks(out WlanNetworkStatusFlags flags)
         {
             flags = 0;
-            List<IWlanNetwork> q = new List<IWlanNetwork>();
+            List<IWlanNetwork> networks = new List<IWlanNetwork>();
             try
             {
                 foreach (var iface in client.Interfaces)
@@ -162,31 +162,31 @@ namespace Lleap.EventHub.Handler.FromUpdateService.Wlan
                         if (item.NetworkType != WlanNetworkType.Other) flags |= WlanNetworkStatusFlags.HasZalrevelNetwork;
                         bool add = true;
                         IWlanNetwork remove = null;
-                        foreach (var x in q)
+                        foreach (var existing in networks)
                         {
-                            if (item.Name == x.Name)
+                            if (item.Name == existing.Name)
                             {
-                                if (x.HasProfile)
+                                if (existing.HasProfile)
                                 {
                                     add = false;
                                 }
                                 else
                                 {
-                                    remove = x;
+                                    remove = existing;
                                 }
                                 break;
                             }
                         }
                         if (add)
                         {
-                            if (remove != null) q.Remove(remove);
-                            q.Add(item);
+                            if (remove != null) networks.Remove(remove);
+                            networks.Add(item);
                         }
                     }
 
                 }
                 // Sorts by the enum order of NetworkType (WRN500, Other, AdHoc), then by name.
-                q.Sort(delegate(IWlanNetwork a, IWlanNetwork b)
+                networks.Sort(delegate(IWlanNetwork a, IWlanNetwork b)
                 {
                     if (a == null && b == null)
                         return 0;
@@ -208,16 +208,16 @@ namespace Lleap.EventHub.Handler.FromUpdateService.Wlan
             catch (Exception)
             {
             }
-            return q;
+            return networks;
         }
 
         /// <summary>
         /// A plain substring test on the profile XML; it depends on the exact text of the
         /// connectionMode element.
         /// </summary>
-        public System.Collections.Generic.ICollection<string> GetAutoConnectProfiles()
+        public ICollection<string> GetAutoConnectProfiles()
         {
-            var rv = new List<string>();
+            var autoConnectProfiles = new List<string>();
             if (client != null)
             {
                 try
@@ -226,9 +226,9 @@ namespace Lleap.EventHub.Handler.FromUpdateService.Wlan
                     {
                         foreach (var profile in iface.GetProfiles())
                         {
-                            var str = iface.GetProfileXml(profile.profileName);
-                            if (str.Contains("<connectionMode>auto</connectionMode>"))
-                                rv.Add(profile.profileName);
+                            var profileXml = iface.GetProfileXml(profile.profileName);
+                            if (profileXml.Contains("<connectionMode>auto</connectionMode>"))
+                                autoConnectProfiles.Add(profile.profileName);
                         }
                     }
                 }
@@ -237,7 +237,7 @@ namespace Lleap.EventHub.Handler.FromUpdateService.Wlan
                     availability = WlanTools.AnalyseException(ex);
                 }
             }
-            return rv;
+            return autoConnectProfiles;
         }
     }
 }

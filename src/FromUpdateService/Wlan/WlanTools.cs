@@ -25,8 +25,7 @@ namespace Lleap.EventHub.Handler.FromUpdateService.Wlan
                     if (wlanIface.InterfaceGuid.Equals(guid))
                     {
                         var ssid = wlanIface.CurrentConnection.wlanAssociationAttributes.dot11Ssid;
-                        var name = new string(Encoding.UTF8.GetChars(ssid.SSID, 0, (int)ssid.SSIDLength));
-                        return name;
+                        return new string(Encoding.UTF8.GetChars(ssid.SSID, 0, (int)ssid.SSIDLength));
                     }
                 }
                 return null;
@@ -64,17 +63,17 @@ namespace Lleap.EventHub.Handler.FromUpdateService.Wlan
         {
             availability = WlanAvailability.GeneralError;
 
-            WlanClient rv = null;
+            WlanClient client = null;
             try
             {
-                rv = new WlanClient();
+                client = new WlanClient();
                 availability = WlanAvailability.Available;
             }
             catch (System.ComponentModel.Win32Exception ex)
             {
                 availability = AnalyseException(ex);
             }
-            return rv;
+            return client;
         }
         /*
          Frequency channel conversion
@@ -111,8 +110,8 @@ namespace Lleap.EventHub.Handler.FromUpdateService.Wlan
 
         public static Wlan.Dot11Ssid FromName(string name)
         {
-            var a = System.Text.Encoding.UTF8.GetBytes(name);
-            return new Wlan.Dot11Ssid { SSID = a, SSIDLength = (uint)a.Length };
+            var bytes = System.Text.Encoding.UTF8.GetBytes(name);
+            return new Wlan.Dot11Ssid { SSID = bytes, SSIDLength = (uint)bytes.Length };
         }
 
         /// <summary>
@@ -234,11 +233,11 @@ namespace Lleap.EventHub.Handler.FromUpdateService.Wlan
                 {
                     w.WriteStartDocument();
                     w.WriteStartElement("WLANProfile", "http://www.microsoft.com/networking/WLAN/profile/v1");
-                    var name2 = System.Text.Encoding.UTF8.GetString(ssid.SSID, 0, (int)ssid.SSIDLength);
+                    var name = System.Text.Encoding.UTF8.GetString(ssid.SSID, 0, (int)ssid.SSIDLength);
                     w.WriteStartElement("name");
-                    w.WriteCData(name2);
+                    w.WriteCData(name);
                     w.WriteEndElement();
-                    profileName = name2;
+                    profileName = name;
                     var ssidHex = ToProfile(ssid);
 
                     w.WriteStartElement("SSIDConfig");
@@ -330,8 +329,7 @@ namespace Lleap.EventHub.Handler.FromUpdateService.Wlan
                     w.WriteEndElement();
                     w.WriteEndDocument();
                 }
-                var p = System.Text.Encoding.UTF8.GetString(ms.ToArray());
-                profileXml = p;
+                profileXml = System.Text.Encoding.UTF8.GetString(ms.ToArray());
             }
             if (!useOneX)
             {
@@ -375,8 +373,7 @@ namespace Lleap.EventHub.Handler.FromUpdateService.Wlan
                         w.WriteEndElement();
                         w.WriteEndDocument();
                     }
-                    var p = System.Text.Encoding.UTF8.GetString(ms.ToArray());
-                    eapUserXML = p;
+                    eapUserXML = System.Text.Encoding.UTF8.GetString(ms.ToArray());
                 }
             }
             return true;

@@ -1,6 +1,3 @@
-using System.Management;
-using Microsoft.Win32;
-
 namespace Lleap.EventHub.Handler.Services.SecurityData
 {
     /// <summary>
